@@ -28,8 +28,9 @@ namespace SelraNia.Web.Enhancements.ProcessExplorer.Host.Tests
             }
 
             process = new Process { StartInfo = new ProcessStartInfo("bash", "start.sh") { WorkingDirectory = root, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true } };
-            process.OutputDataReceived += (sender, e) => { lock (output) output.AppendLine(e.Data); };
-            process.ErrorDataReceived += (sender, e) => { lock (output) output.AppendLine(e.Data); };
+            DataReceivedEventHandler collect = (sender, e) => { lock (output) output.AppendLine(e.Data); };
+            process.OutputDataReceived += collect;
+            process.ErrorDataReceived += collect;
             process.Start();
             process.BeginOutputReadLine();
             process.BeginErrorReadLine();
