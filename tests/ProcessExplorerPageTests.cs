@@ -26,7 +26,7 @@ namespace SelraNia.Web.Enhancements.ProcessExplorer.Host.Tests
 
         private string Page(string query)
         {
-            return Body(site.Get(query, "ABUID=jsmith"));
+            return Body(site.Get(query, null, "jsmith:process"));
         }
 
         private static string InitParams(string page)
@@ -107,10 +107,11 @@ namespace SelraNia.Web.Enhancements.ProcessExplorer.Host.Tests
 
             var response = site.Get("SID=1-102", null, "jsmith:process");
             string cookie = response.Headers.GetValues("Set-Cookie").Single(header => header.StartsWith("ABUID="));
-            Assert.StartsWith("ABUID=jsmith;", cookie);
             DateTime expires = DateTime.Parse(Regex.Match(cookie, "expires=([^;]+)").Groups[1].Value).ToUniversalTime();
             Assert.InRange(expires, DateTime.UtcNow.AddYears(1).AddMinutes(-5), DateTime.UtcNow.AddYears(1));
             Assert.Equal("Order 4711 approved", Title(Body(response)));
+            Assert.Equal("Order 4711 approved", Title(Body(site.Get("SID=1-102", cookie.Split(';')[0]))));
+            Assert.Equal(HttpStatusCode.Unauthorized, site.Get("SID=1-102", "ABUID=jsmith").StatusCode);
         }
 
         [Theory]

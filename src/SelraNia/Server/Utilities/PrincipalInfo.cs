@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using System.Web;
+using System.Web.Security;
 using SelraNia.Shared.Web.Common.Entities;
 
 namespace SelraNia.Server.Utilities
@@ -14,6 +15,25 @@ namespace SelraNia.Server.Utilities
         {
             var user = HttpContext.Current.User;
             return user == null || !user.Identity.IsAuthenticated;
+        }
+
+        /// <summary>
+        /// Whether the value of the ABUID cookie is a sign-in ticket that this site issued.
+        /// </summary>
+        public static bool IsSignedIn(string ticket)
+        {
+            try
+            {
+                return FormsAuthentication.Decrypt(ticket) != null;
+            }
+            catch (ArgumentException)
+            {
+                return false;
+            }
+            catch (FormatException)
+            {
+                return false;
+            }
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
+using System.Web.Security;
 using System.Text;
 using System.Threading;
 using System.Web.UI;
@@ -41,7 +42,7 @@ namespace SelraNia.Web.Enhancements.ProcessExplorer.Host
             if (PrincipalInfo.IsAnonymous())
             {
                 HttpCookie cookie = Request.Cookies["ABUID"] as HttpCookie;
-                if (cookie == null || cookie.Value == null)
+                if (cookie == null || cookie.Value == null || !PrincipalInfo.IsSignedIn(cookie.Value))
                 {
                     // show login form
                     SelraNia.Shared.Web.Common.Entities.User account = PrincipalInfo.LoginScreen();
@@ -58,7 +59,7 @@ namespace SelraNia.Web.Enhancements.ProcessExplorer.Host
                         if (dashboardUserId > 0)
                         {
                             HttpCookie CookieToStore = new HttpCookie("ABUID");
-                            CookieToStore.Value = account.Username;
+                            CookieToStore.Value = FormsAuthentication.Encrypt(new FormsAuthenticationTicket(account.Username, true, 525600));
                             CookieToStore.Expires = System.DateTime.Now.AddYears(1);
                             HttpContext.Current.Response.Cookies.Add(CookieToStore);
                         }
