@@ -77,14 +77,16 @@ namespace SelraNia.Web.Enhancements.ProcessExplorer.Host.Tests
             Assert.DoesNotContain("headerRow", page);
         }
 
-        [Fact]
-        public void SourceWebLinksItemsThroughTheWebFolder()
+        [Theory]
+        [InlineData("1-102", "Mail.aspx?RedirectUrl={0}&ItemID=101")]
+        [InlineData("1-104", "Report.aspx?RedirectUrl={0}&")]
+        public void SourceWebLinksItemsThroughTheWebFolder(string sid, string link)
         {
-            string query = "SID=1-102&Source=Web";
+            string query = "SID=" + sid + "&Source=Web";
             string redirectUrl = HttpServerUtility.UrlTokenEncode(Encoding.ASCII.GetBytes(Site.PageUrl + "?" + query));
 
             Assert.Equal(
-                "http://127.0.0.1:8080/SelraNia/Web/Enhancements/ProcessExplorer/Web/Mail.aspx?RedirectUrl=" + redirectUrl + "&ItemID=101",
+                "http://127.0.0.1:8080/SelraNia/Web/Enhancements/ProcessExplorer/Web/" + string.Format(link, redirectUrl),
                 Items(Page(query))[0].Element("Link").Value);
         }
 

@@ -252,7 +252,7 @@ namespace SelraNia.Web.Enhancements.ProcessExplorer.Host
                 currentLocation = string.Join("/", splittedLocation);
                 Log.GetLog().Info("New location is now :" + currentLocation);
 
-                item.Link = string.Format("{0}/{1}?RedirectUrl={2}&{3}", currentLocation, splittedPath[0], encodedRedirectURL, splittedPath[1]);
+                item.Link = string.Format("{0}/{1}?RedirectUrl={2}&{3}", currentLocation, splittedPath[0], encodedRedirectURL, splittedPath.Length > 1 ? splittedPath[1] : string.Empty);
 
                 Log.GetLog().Info("Link url was replaced with: " + item.Link);
             }
