@@ -41,7 +41,7 @@ namespace SelraNia.Web.Enhancements.ProcessExplorer.Host
             // get cookie if logged anonymously 
             if (PrincipalInfo.IsAnonymous())
             {
-                HttpCookie cookie = Request.Cookies["ABUID"] as HttpCookie;
+                HttpCookie cookie = Request.Cookies["ABUID"];
                 if (cookie == null || cookie.Value == null || !PrincipalInfo.IsSignedIn(cookie.Value))
                 {
                     // show login form
